@@ -32,6 +32,9 @@ namespace ralvoria
 
         protected override void OnStart()
         {
+            // Login reads "username" on appearing; on the very first start nothing has stored it yet.
+            if (!Properties.ContainsKey("username"))
+                Properties["username"] = "Guest";
         }
 
         protected override void OnSleep()

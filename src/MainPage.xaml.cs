@@ -10,6 +10,7 @@ using Newtonsoft.Json;
 using Plugin.Connectivity;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
+using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

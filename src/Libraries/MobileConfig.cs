@@ -8,11 +8,17 @@ namespace ralvoria.Libraries
 
     {
         /// <summary>
+        /// The web service's root address: the setting RALVORIA_SERVER when it is set, else the
+        /// school's server. Declared first, as the addresses below are built from it.
+        /// </summary>
+        static readonly string ServerRoot = System.Environment.GetEnvironmentVariable("RALVORIA_SERVER")?.TrimEnd('/') ?? "https://203.0.113.10";
+
+        /// <summary>
         /// ApplInk and GeneralLink start with the same value. Every address ends with a slash.
         /// </summary>
-        public static string ApplInk = "https://203.0.113.10/MOBILE/";
-        public static string PhotolInk = "https://203.0.113.10/SCHOOL/Admissions/studentimages/";
-        public static string GeneralLink = "https://203.0.113.10/MOBILE/";
+        public static string ApplInk = ServerRoot + "/MOBILE/";
+        public static string PhotolInk = ServerRoot + "/SCHOOL/Admissions/studentimages/";
+        public static string GeneralLink = ServerRoot + "/MOBILE/";
         public static string AppName = "Example Academy";
 
         public static string GetWebAddress()

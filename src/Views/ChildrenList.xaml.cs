@@ -41,7 +41,7 @@ namespace ralvoria.Views
             }
             else if (action == "View Student Profile")
             {
-                await Navigation.PushAsync(new StudentProfile(item.child_no));
+                await Navigation.PushAsync(new StudentProfile(item.adm_no));
             }
             else if (action == "View Timetable")
             {

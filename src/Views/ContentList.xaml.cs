@@ -138,9 +138,9 @@ namespace ralvoria.Views
                 {
                     var content = (ContentModel)e.Item;
 
-                    // The file name is appended as-is after "/content/", so the server must serve
+                    // The file name is appended as-is after "content/", so the server must serve
                     // the stored file under that exact name.
-                    var uri = new Uri(MobileConfig.GetWebAddress() + "/content/" + content.file_name);
+                    var uri = new Uri(MobileConfig.GetWebAddress() + "content/" + content.file_name);
 
                     await OpenBrowser(uri);
                 }
@@ -201,7 +201,7 @@ namespace ralvoria.Views
 
         public async Task<bool> OpenBrowser(Uri uri)
         {
-            return await Xamarin.Essentials.Browser.OpenAsync(uri, Xamarin.Essentials.BrowserLaunchMode.SystemPreferred);
+            return await Xamarin.Essentials.Browser.OpenAsync(uri, new Xamarin.Essentials.BrowserLaunchOptions { LaunchMode = Xamarin.Essentials.BrowserLaunchMode.SystemPreferred });
         }
     }
 }

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using ralvoria.Model;
-using ralvoria.LocalDB;
 using ImageCircle.Forms.Plugin.Abstractions;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

@@ -191,7 +191,7 @@ namespace ralvoria.Views
         public async Task<bool> OpenBrowser(Uri uri)
         {
             return
-                await Browser.OpenAsync(uri, BrowserLaunchMode.SystemPreferred);
+                await Browser.OpenAsync(uri, new BrowserLaunchOptions { LaunchMode = BrowserLaunchMode.SystemPreferred });
 
         }
 
