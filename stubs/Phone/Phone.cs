@@ -57,7 +57,7 @@ namespace Phone
             Directory.CreateDirectory(dataFolder);
             OnMainThread(() =>
             {
-                Device.PlatformServices = new PlatformServices(main, Show);
+                Device.PlatformServices = new PlatformServices(main, Show, dataFolder);
                 Device.Info = new PhoneScreenInfo();
                 Device.SetIdiom(TargetIdiom.Phone);
                 DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());

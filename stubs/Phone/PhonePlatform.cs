@@ -81,11 +81,13 @@ namespace Phone
     {
         readonly MainThread main;
         readonly Action<string> show;
+        readonly string dataFolder;
 
-        public PlatformServices(MainThread main, Action<string> show)
+        public PlatformServices(MainThread main, Action<string> show, string dataFolder)
         {
             this.main = main;
             this.show = show;
+            this.dataFolder = dataFolder;
         }
 
         public bool IsInvokeRequired => Environment.CurrentManagedThreadId != main.ThreadId;
@@ -121,8 +123,7 @@ namespace Phone
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
             throw new NotSupportedException("the phone stand-in fetches no images");
 
-        public IIsolatedStorageFile GetUserStoreForApplication() =>
-            throw new NotSupportedException("the phone stand-in keeps no image cache");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore(dataFolder);
 
         public void OpenUriAction(Uri uri) => show("open: " + uri.OriginalString);
 
@@ -156,6 +157,31 @@ namespace Phone
             {
             }
         }
+    }
+
+    /// <summary>
+    /// The app's own storage, a folder in the phone's data folder.
+    /// </summary>
+    class AppStore : IIsolatedStorageFile
+    {
+        readonly string root;
+
+        public AppStore(string root) => this.root = root;
+
+        string At(string path) => Path.Combine(root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(At(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(At(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(At(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(At(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(At(path), mode, access, share));
     }
 
     class PhoneScreenInfo : Xamarin.Forms.Internals.DeviceInfo
