@@ -70,6 +70,7 @@ namespace ralvoria.Views
                 {
                     App_activity_indicator.IsVisible = false;
                     App_activity_indicator.IsRunning = false;
+                    DependencyService.Get<ILoadingPageService>().HideLoadingPage();
                 }
             }
             else

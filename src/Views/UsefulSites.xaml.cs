@@ -58,7 +58,7 @@ namespace ralvoria.Views
                     DisplayData();
 
                 }
-                catch (Exception) { }
+                catch (Exception) { DependencyService.Get<Model.ILoadingPageService>().HideLoadingPage(); }
             }
             else
             { await DisplayAlert("Warning", "No Internet Connection", "OK"); }

@@ -75,6 +75,12 @@ namespace Phone
         }
 
         /// <summary>
+        /// Switches the phone off: the app goes to sleep, as when its user leaves it, and Forms saves
+        /// its Properties.
+        /// </summary>
+        public void Stop() => OnMainThread(() => app.SendSleep());
+
+        /// <summary>
         /// Carries out one command, then lets the app run until it is idle or waits on its user.
         /// </summary>
         public void Do(string line) => OnMainThread(() => Command(line));
@@ -88,7 +94,7 @@ namespace Phone
             var page = VisiblePage();
             text.AppendLine("== " + (page.Title ?? page.GetType().Name) + " ==");
             if (page.ToolbarItems.Count > 0)
-                text.AppendLine("toolbar: " + string.Join(" | ", page.ToolbarItems.Select(t => t.Text)));
+                text.AppendLine("toolbar: " + string.Join(" | ", page.ToolbarItems.Select(t => t.Text ?? Source(t.IconImageSource))));
             Walk(page, new ScreenPrinter(text, Names(page)));
             if (loading.IsShown)
                 text.AppendLine("[loading]");
@@ -408,6 +414,14 @@ namespace Phone
             return texts;
         }
 
+        /// <summary>
+        /// The label that follows a view in its layout, which a user reads as the view's caption.
+        /// </summary>
+        static string Caption(View view) =>
+            view.Parent is Layout<View> layout
+                ? layout.Children.SkipWhile(c => c != view).Skip(1).FirstOrDefault() is Label label ? label.Text : null
+                : null;
+
         static TapGestureRecognizer TapOf(Element element) =>
             (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
 
@@ -460,7 +474,7 @@ namespace Phone
                         text.AppendLine((box.IsChecked ? "[x] " : "[ ] ") + box.Text);
                         break;
                     case Picker picker:
-                        text.AppendLine($"picker {Name(picker)} ({picker.Title}): {picker.SelectedItem ?? "-"}  items: {string.Join(" | ", picker.Items)}");
+                        text.AppendLine($"picker {Name(picker)} ({picker.Title}): {(picker.SelectedIndex < 0 ? "-" : picker.Items[picker.SelectedIndex])}  items: {string.Join(" | ", picker.Items)}");
                         break;
                     case DatePicker date:
                         text.AppendLine($"date {Name(date)}: {date.Date:yyyy-MM-dd}");
@@ -527,7 +541,7 @@ namespace Phone
                     case Plugin.InputKit.Shared.Controls.CheckBox box when box.Text == what || Named(box):
                         box.IsChecked = !box.IsChecked;
                         break;
-                    case View view when TapOf(view) != null && (Named(view) || Texts(view).Contains(what)
+                    case View view when TapOf(view) != null && (Named(view) || Texts(view).Contains(what) || (view is Image && Caption(view) == what)
                                                                 || (view is Image image && Source(image.Source) == what)):
                         TapOf(view).SendTapped(view);
                         break;

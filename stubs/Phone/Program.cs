@@ -20,3 +20,4 @@ while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
     }
     Console.Write(phone.Screen());
 }
+phone.Stop();

@@ -19,7 +19,7 @@ namespace ralvoria.Tests
     {
         static readonly int Port = FreePort();
 
-        readonly string data = Directory.CreateTempSubdirectory("ralvoria-phone-").FullName;
+        protected readonly string data = Directory.CreateTempSubdirectory("ralvoria-phone-").FullName;
         WebApplication server;
 
         static PhoneTest() => Environment.SetEnvironmentVariable("RALVORIA_SERVER", $"http://127.0.0.1:{Port}");
@@ -52,6 +52,7 @@ namespace ralvoria.Tests
         /// </summary>
         protected string Restart()
         {
+            Phone?.Stop();
             Phone = new Phone.Phone(data, TextWriter.Null);
             Phone.Start();
             return Phone.Screen();
@@ -69,6 +70,15 @@ namespace ralvoria.Tests
 
         protected string LogIn(string email = "jane.doe@example.com", string password = "jane123") =>
             Do("type txt_username " + email, "type txt_password " + password, "tap Login");
+
+        /// <summary>
+        /// What the server serves at an address the app names.
+        /// </summary>
+        protected static string Fetch(string address)
+        {
+            using var client = new System.Net.Http.HttpClient();
+            return client.GetStringAsync(address).Result;
+        }
 
         protected string OpenFromMenu(string entry) => Do("menu", "tap " + entry);
 
