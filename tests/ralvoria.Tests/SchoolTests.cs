@@ -196,10 +196,12 @@ namespace ralvoria.Tests
                 Assert.DoesNotContain("[loading]", screen);
                 Do("back");
             }
-            Assert.Contains("- Maths Practice Online", OpenFromMenu("Online Resources"));
-            var categories = Do("menu", "tap Shop", "tap Categories");
-            Assert.Contains("- Kitenge Dresses", categories);
-            Assert.DoesNotContain("[loading]", categories);
+            foreach (var (screen, row) in new[] { (OpenFromMenu("Online Resources"), "- Maths Practice Online"),
+                                                  (Do("menu", "tap Shop", "tap Categories"), "- Kitenge Dresses") })
+            {
+                Assert.Contains(row, screen);
+                Assert.DoesNotContain("[loading]", screen);
+            }
         }
     }
 }
