@@ -1,7 +1,6 @@
 // Stand-in for Plugin.Media, which no registry serves. The camera is a device: the "photo it takes" is
 // the file that the phone's user names, stored in the app's data folder under the options' Directory
 // and Name; nothing named gives null, as a cancelled camera does.
-using System;
 using System.IO;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
@@ -42,7 +41,7 @@ namespace Plugin.Media
                 var shot = await Plugins.DevicePrompt.Ask("camera: name the photo's file");
                 if (string.IsNullOrEmpty(shot))
                     return null;
-                var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), options.Directory ?? "");
+                var folder = Path.Combine(PCLStorage.FileSystem.Current.LocalStorage.Path, options.Directory ?? "");
                 Directory.CreateDirectory(folder);
                 var path = Path.Combine(folder, options.Name ?? Path.GetFileName(shot));
                 File.Copy(shot, path, true);

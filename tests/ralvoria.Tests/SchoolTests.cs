@@ -189,19 +189,15 @@ namespace ralvoria.Tests
 
             StopServer();
             Restart();
-            foreach (var (page, row) in new[] { ("Notices", "- Visiting Day"), ("Quick Contacts", "- Head Teacher") })
-            {
-                var screen = Do("tap " + page);
-                Assert.Contains(row, screen);
-                Assert.DoesNotContain("[loading]", screen);
-                Do("back");
-            }
-            foreach (var (screen, row) in new[] { (OpenFromMenu("Online Resources"), "- Maths Practice Online"),
-                                                  (Do("menu", "tap Shop", "tap Categories"), "- Kitenge Dresses") })
+            void ShowsCached(string screen, string row)
             {
                 Assert.Contains(row, screen);
                 Assert.DoesNotContain("[loading]", screen);
             }
+            ShowsCached(Do("tap Notices"), "- Visiting Day");
+            ShowsCached(Do("back", "tap Quick Contacts"), "- Head Teacher");
+            ShowsCached(Do("back", "menu", "tap Online Resources"), "- Maths Practice Online");
+            ShowsCached(Do("menu", "tap Shop", "tap Categories"), "- Kitenge Dresses");
         }
     }
 }
