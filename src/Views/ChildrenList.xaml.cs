@@ -9,6 +9,7 @@ using PayPal.Forms.Abstractions;
 using ralvoria.Model;
 using ralvoria.Libraries;
 using System.Collections.Generic;
+using System.Linq;
 using CarouselView.FormsPlugin.Abstractions;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
@@ -123,6 +124,13 @@ namespace ralvoria.Views
 
         private void TxtSearchText_TextChanged(object sender, TextChangedEventArgs e)
         {
+            // Filters the cached JSON, case-insensitive; an empty search text restores the whole list.
+            var students = new List<StudentModel>(JsonConvert.DeserializeObject<List<StudentModel>>(Application.Current.Properties["student_list"].ToString()));
+            membersList.ItemsSource = students.Where(
+                        x => x.fullnames.ToUpper().Contains(txtSearchText.Text.ToUpper())
+                        || x.child_no.ToUpper().Contains(txtSearchText.Text.ToUpper())
+                        || x.childdetails.ToUpper().Contains(txtSearchText.Text.ToUpper())
+                        ).ToList();
         }
     }
 }

@@ -45,6 +45,7 @@ namespace ralvoria.Views
             txt_sex.Text = studentlist[0].gender;
             txt_nationality.Text = studentlist[0].nationality;
             txt_residence.Text = studentlist[0].residential_status;
+            txt_house.Text = studentlist[0].house;
 
             img_profilepic.Source = ImageSource.FromUri(new Uri(MobileConfig.GetPhotoAddress() + studentlist[0].child_no + "_photo.jpg"));
         }

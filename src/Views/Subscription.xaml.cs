@@ -110,7 +110,13 @@ namespace ralvoria.Views
 
         private void TxtSearchText_TextChanged(object sender, TextChangedEventArgs e)
         {
-            
+            // Filters the cached JSON by the date as its row shows it and the comments,
+            // case-insensitive; an empty search text restores the whole list.
+            List<PaymentModel> paymentsc = JsonConvert.DeserializeObject<List<PaymentModel>>(Application.Current.Properties["payments"].ToString());
+            paymentList.FlowItemsSource = paymentsc.Where(
+                        x => x.paydate.ToString("dd MMMM, yyyy").ToUpper().Contains(txtSearchText.Text.ToUpper())
+                        || x.pay_comments.ToUpper().Contains(txtSearchText.Text.ToUpper())
+                        ).ToList();
         }
 
 		async void CmdMakePayment_Tapped(object sender, EventArgs e)

@@ -91,6 +91,12 @@ namespace ralvoria.Tests
             Assert.Contains("- Date: 10 January, 2026 | 150,000 UGX\n- Date: 05 July, 2026 | 50,000 UGX\n", payments);
             Assert.DoesNotContain("80,000", payments);
             Assert.Contains("- Date: 05 July, 2026 | 50,000 UGX", Do("tap Refresh Payments"));
+            var search = Do("type txtSearchText july");
+            Assert.Contains("- Date: 05 July, 2026", search);
+            Assert.DoesNotContain("- Date: 10 January", search);
+            Assert.Contains("- Date: 10 January", Do("type txtSearchText ANNUAL"));
+            Assert.DoesNotContain("- Date:", Do("type txtSearchText March"));
+            Assert.Contains("- Date: 10 January, 2026 | 150,000 UGX\n- Date: 05 July", Do("type txtSearchText "));
             Assert.Contains("Payment & Subscription Info", Do("tap Subscription Information"));
 
             Assert.Contains("Account Closed", Do("back", "tap Close Subscription", "Close Account"));

@@ -133,12 +133,20 @@ namespace ralvoria.Tests
             Assert.Contains("- Alice Doe | S001 | Senior Three East", students);
             Assert.Contains("- Brian Doe | S014 | Senior One West", students);
             Assert.DoesNotContain("Grace Okello", students);
+            var search = Do("type txtSearchText west");
+            Assert.Contains("- Brian Doe", search);
+            Assert.DoesNotContain("- Alice Doe", search);
+            Assert.Contains("- Alice Doe", Do("type txtSearchText s001"));
+            Assert.DoesNotContain("- Brian Doe", Do("type txtSearchText alice"));
+            Assert.DoesNotContain("\n- ", Do("type txtSearchText Okello"));
+            Assert.Contains("- Brian Doe", Do("type txtSearchText "));
 
             var profile = Do("tap Alice Doe", "View Student Profile");
             Assert.Contains("== Student Profile ==", profile);
             Assert.Contains("label: S001", profile);
             Assert.Contains("label: 14 May, 2010", profile);
             Assert.Contains("label: Boarding", profile);
+            Assert.Contains("label: Nile", profile);
 
             Assert.Contains("Coming Soon", Do("back", "tap Brian Doe", "View Timetable"));
             Assert.Contains("RESULTS FOR Brian Doe [2022-S014]", Do("OK", "tap Brian Doe", "View Exam Results"));
@@ -168,6 +176,13 @@ namespace ralvoria.Tests
             Assert.Contains("open: tel:+256772000111", Phone.Opened);
             Do("tap Bursar", "Send Email");
             Assert.Contains("open: mailto:bursar@school.example", Phone.Opened);
+
+            var search = Do("type txtSearchText bursar");
+            Assert.Contains("- Bursar | Ruth Achieng", search);
+            Assert.DoesNotContain("- Head Teacher", search);
+            Assert.Contains("- Director of Studies", Do("type txtSearchText MUKASA"));
+            Assert.DoesNotContain("@school.example", Do("type txtSearchText school.example"));
+            Assert.Contains("- Head Teacher", Do("type txtSearchText "));
         }
 
         [Fact]
