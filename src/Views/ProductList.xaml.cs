@@ -115,8 +115,9 @@ namespace ralvoria.Views
                 obj.available_qty, obj.photo_aray));
         }
 
-        void ProductsTapped(object sender, EventArgs e)
+        async void ProductsTapped(object sender, EventArgs e)
         {
+            await Navigation.PushAsync(new ProductList("All", "Products"));
         }
 
         async void TapGestureRecognizer_Tapped_1(object sender, EventArgs e)

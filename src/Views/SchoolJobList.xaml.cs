@@ -69,13 +69,15 @@ namespace ralvoria.Views {
 		void ProductsTapped(object sender, EventArgs e) {
 		}
 
-		void cmdNew_Clicked(object sender, EventArgs e) {
+		async void cmdNew_Clicked(object sender, EventArgs e) {
+			await Navigation.PushAsync(new ContentUpload());
 		}
 
 		void cmdLogout_Clicked(object sender, EventArgs e) {
 		}
 
-		void cmdNewJob_Clicked(object sender, EventArgs e) {
+		async void cmdNewJob_Clicked(object sender, EventArgs e) {
+			await Navigation.PushAsync(new NewJob());
 		}
 	}
 }

@@ -81,6 +81,8 @@ namespace ralvoria.Tests
         {
             Assert.Contains("- Mathematics Teacher Needed | School: Hillside High School | Contacts: +256701000111 | Deadline: 15-01-2027 |",
                             OpenFromMenu("Job Adverts"));
+            Assert.Contains("== Content Upload ==", Do("tap Add New Content"));
+            Assert.Contains("== New Job Info ==", Do("back", "tap Add New Job"));
         }
 
         [Fact]

@@ -39,6 +39,7 @@ namespace ralvoria.Tests
             Assert.Contains("label: SHIRTS PRODUCTS\n- Dashiki Shirt | USD 25 | Kente Long Sleeve | USD 30\n", shirts);
             Assert.DoesNotContain("Ankara", shirts);
             Assert.Contains("DASHIKI SHIRT", Do("tap Dashiki Shirt"));
+            Assert.Contains("== All Products ==", Do("back", "tap All Products"));
         }
 
         [Fact]
