@@ -125,7 +125,7 @@ namespace ralvoria.Views
         private void TxtSearchText_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Filters the cached JSON, case-insensitive; an empty search text restores the whole list.
-            var students = new List<StudentModel>(JsonConvert.DeserializeObject<List<StudentModel>>(Application.Current.Properties["student_list"].ToString()));
+            var students = JsonConvert.DeserializeObject<List<StudentModel>>(Application.Current.Properties["student_list"].ToString());
             membersList.ItemsSource = students.Where(
                         x => x.fullnames.ToUpper().Contains(txtSearchText.Text.ToUpper())
                         || x.child_no.ToUpper().Contains(txtSearchText.Text.ToUpper())

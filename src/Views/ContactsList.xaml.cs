@@ -102,7 +102,7 @@ namespace ralvoria.Views
         void TxtSearchText_TextChanged(System.Object sender, Xamarin.Forms.TextChangedEventArgs e)
         {
             // Filters the cached JSON, case-insensitive; an empty search text restores the whole list.
-            var data1 = new List<ContactModel>(JsonConvert.DeserializeObject<List<ContactModel>>(Application.Current.Properties["contacts_list"].ToString()));
+            var data1 = JsonConvert.DeserializeObject<List<ContactModel>>(Application.Current.Properties["contacts_list"].ToString());
             membersList.FlowItemsSource = data1.Where(
                         x => x.contact_title.ToUpper().Contains(txtSearchText.Text.ToUpper())
                         || x.contact_name.ToUpper().Contains(txtSearchText.Text.ToUpper())
