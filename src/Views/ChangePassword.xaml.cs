@@ -1,5 +1,6 @@
 using Plugin.Connectivity;
 using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -25,17 +26,19 @@ namespace ralvoria.Views
                 {
                     DependencyService.Get<Model.ILoadingPageService>().InitLoadingPage(new LoadingIndicatorPage());
                     DependencyService.Get<Model.ILoadingPageService>().ShowLoadingPage();
-                    var url = Libraries.MobileConfig.GetWebAddress() + String.Format("user_accounts.aspx?fn=ChangePassword&email={0}&newpassword={1}&password={2}",
-                                                            Uri.EscapeDataString(Convert.ToString(Application.Current.Properties["email"])),
-                                                            Uri.EscapeDataString(txt_newpassword.Text ?? ""),
-                                                            Uri.EscapeDataString(txt_curpassword.Text ?? ""));
-                    var result = await _client.GetStringAsync(url);
+                    var url = Libraries.MobileConfig.GetWebAddress() + "user_accounts.aspx?fn=ChangePassword";
+                    var response = await _client.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string> {
+                                                            ["email"] = Convert.ToString(Application.Current.Properties["email"]),
+                                                            ["newpassword"] = txt_newpassword.Text ?? "",
+                                                            ["password"] = txt_curpassword.Text ?? "" }));
+                    var result = await response.EnsureSuccessStatusCode().Content.ReadAsStringAsync();
                     DependencyService.Get<Model.ILoadingPageService>().HideLoadingPage();
                     await DisplayAlert("Info", result ?? "", "OK");
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     DependencyService.Get<Model.ILoadingPageService>().HideLoadingPage();
+                    await DisplayAlert("Error! ", ex.Message, "OK");
                 }
             }
             else

@@ -47,7 +47,8 @@ namespace ralvoria.Views
                 DependencyService.Get<ILoadingPageService>().InitLoadingPage(new LoadingIndicatorPage());
                 DependencyService.Get<ILoadingPageService>().ShowLoadingPage();
                 webaddress = MobileConfig.GetWebAddress() + "user_api.aspx?op=Login";
-                var content = await _client.GetStringAsync(webaddress + "&email=" + Uri.EscapeDataString(txt_username.Text ?? "") + "&pass=" + Uri.EscapeDataString(txt_password.Text ?? ""));
+                var response = await _client.PostAsync(webaddress, new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = txt_username.Text ?? "", ["pass"] = txt_password.Text ?? "" }));
+                var content = await response.EnsureSuccessStatusCode().Content.ReadAsStringAsync();
                 if (content != "[]")
                 {
                     DependencyService.Get<ILoadingPageService>().HideLoadingPage();

@@ -103,7 +103,7 @@ namespace ralvoria.Views
                 DependencyService.Get<ILoadingPageService>().ShowLoadingPage();
 
 
-                Uri uri = new Uri(ralvoria.Libraries.MobileConfig.GeneralLink + "tosadmin/img/memberphotos/Uploader.aspx?username=" + Application.Current.Properties["email"]);
+                Uri uri = new Uri(ralvoria.Libraries.MobileConfig.GeneralLink + "tosadmin/img/memberphotos/Uploader.aspx?username=" + Uri.EscapeDataString(Convert.ToString(Application.Current.Properties["email"])));
 
 
                 using (MultipartFormDataContent form = new MultipartFormDataContent("---8d0f01e6b3b5dafaaadaada"))
@@ -112,7 +112,7 @@ namespace ralvoria.Views
 
                     using (HttpResponseMessage response = await _client.PostAsync(uri, form))
                     {
-                        if (response.ReasonPhrase.ToLower() == "OK".ToLower())
+                        if (response.IsSuccessStatusCode)
                         {
                             // OK
 
@@ -139,6 +139,7 @@ namespace ralvoria.Views
             {
                 DependencyService.Get<ILoadingPageService>().HideLoadingPage();
 
+                await DisplayAlert("Teachers of Substance", "Upload Error!  [" + ex.Message + "]", "OK");
             }
         }
 
@@ -151,7 +152,7 @@ namespace ralvoria.Views
                     DependencyService.Get<ILoadingPageService>().InitLoadingPage(new LoadingIndicatorPage());
                     DependencyService.Get<ILoadingPageService>().ShowLoadingPage();
 
-                    string sQuery = ralvoria.Libraries.MobileConfig.GetWebAddress() + String.Format("user_accounts.aspx?fn=Photo&email={0}", Application.Current.Properties["email"]);
+                    string sQuery = ralvoria.Libraries.MobileConfig.GetWebAddress() + String.Format("user_accounts.aspx?fn=Photo&email={0}", Uri.EscapeDataString(Convert.ToString(Application.Current.Properties["email"])));
                     var picture = await _client.GetStringAsync(sQuery);
 
                     Application.Current.Properties["photo"] = picture;

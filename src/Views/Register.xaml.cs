@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -28,9 +29,10 @@ namespace ralvoria.Views
                     DependencyService.Get<Model.ILoadingPageService>().ShowLoadingPage();
 
                     webaddress = Libraries.MobileConfig.GetWebAddress() + "user_api.aspx?op=NewAccount";
-                    string requestAddress = webaddress + string.Format("&email={0}&pass={1}&full_name={2}&phone={3}&phy_address={4}&job={5}", Uri.EscapeDataString(txt_email.Text ?? ""), Uri.EscapeDataString(txt_password.Text ?? ""), Uri.EscapeDataString(txt_fullnames.Text ?? ""), Uri.EscapeDataString(txt_phone_contact.Text ?? ""), Uri.EscapeDataString(txt_phy_address.Text ?? ""), Uri.EscapeDataString(txt_job.Text ?? ""));
+                    var fields = new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = txt_email.Text ?? "", ["pass"] = txt_password.Text ?? "", ["full_name"] = txt_fullnames.Text ?? "", ["phone"] = txt_phone_contact.Text ?? "", ["phy_address"] = txt_phy_address.Text ?? "", ["job"] = txt_job.Text ?? "" });
 
-                    var content = await _client.GetStringAsync(requestAddress);
+                    var response = await _client.PostAsync(webaddress, fields);
+                    var content = await response.EnsureSuccessStatusCode().Content.ReadAsStringAsync();
 
                     DependencyService.Get<Model.ILoadingPageService>().HideLoadingPage();
 

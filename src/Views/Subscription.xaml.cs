@@ -31,7 +31,7 @@ namespace ralvoria.Views
                     DependencyService.Get<ILoadingPageService>().InitLoadingPage(new LoadingIndicatorPage());
                     DependencyService.Get<ILoadingPageService>().ShowLoadingPage();
 
-                    string uri = MobileConfig.GetWebAddress() + string.Format("user_accounts.aspx?fn=Payment&email={0}", Application.Current.Properties["email"]);
+                    string uri = MobileConfig.GetWebAddress() + string.Format("user_accounts.aspx?fn=Payment&email={0}", Uri.EscapeDataString(Convert.ToString(Application.Current.Properties["email"])));
                     var httpResponse = await _client.GetStringAsync(uri);
                     Application.Current.Properties["payments"] = httpResponse;
 
@@ -48,7 +48,7 @@ namespace ralvoria.Views
                 await DisplayAlert("Warning", "No Internet Connection", "OK");
         }
 
-        async Task CloseAccount()
+        async Task<bool> CloseAccount()
         {
             if (CrossConnectivity.Current.IsConnected == true)
             {
@@ -57,21 +57,24 @@ namespace ralvoria.Views
                     DependencyService.Get<ILoadingPageService>().InitLoadingPage(new LoadingIndicatorPage());
                     DependencyService.Get<ILoadingPageService>().ShowLoadingPage();
 
-                    string uri = MobileConfig.GetWebAddress() + string.Format("user_accounts.aspx?fn=CloseAccount&email={0}&phone={1}", Application.Current.Properties["email"], Application.Current.Properties["phone"]);
+                    string uri = MobileConfig.GetWebAddress() + string.Format("user_accounts.aspx?fn=CloseAccount&email={0}&phone={1}", Uri.EscapeDataString(Convert.ToString(Application.Current.Properties["email"])), Uri.EscapeDataString(Convert.ToString(Application.Current.Properties["phone"])));
                     var httpResponse = await _client.GetStringAsync(uri);
                     
 
                     DependencyService.Get<ILoadingPageService>().HideLoadingPage();
 
                     await DisplayAlert("TOS App", httpResponse, "OK");
+                    return true;
                 }
                 catch (Exception ex)
                 {
                     DependencyService.Get<ILoadingPageService>().HideLoadingPage();
+                    await DisplayAlert("TOS App", "Error!  [" + ex.Message + "]", "OK");
                 }
             }
             else
                 await DisplayAlert("Warning", "No Internet Connection", "OK");
+            return false;
         }
 
         void DisplayData()
@@ -158,7 +161,8 @@ namespace ralvoria.Views
             var response = await DisplayActionSheet("Close Account?", "Cancel", "Close Account");
             if (response == "Close Account")
             {
-                await CloseAccount();
+                if (!await CloseAccount())
+                    return;
                 Application.Current.Properties.Clear();
                 Application.Current.Properties["username"] = "Guest";
                 await Application.Current.SavePropertiesAsync();

@@ -139,14 +139,13 @@ namespace ralvoria.Views
 
                 await Xamarin.Forms.Application.Current.SavePropertiesAsync();
 
+
+                await (((Xamarin.Forms.Application.Current.MainPage as Xamarin.Forms.MasterDetailPage).Detail as Xamarin.Forms.NavigationPage).Navigation).PushAsync(new Login("New"));
+
+
+
+                (Xamarin.Forms.Application.Current.MainPage as Xamarin.Forms.MasterDetailPage).IsPresented = false;
             }
-
-
-            await (((Xamarin.Forms.Application.Current.MainPage as Xamarin.Forms.MasterDetailPage).Detail as Xamarin.Forms.NavigationPage).Navigation).PushAsync(new Login("New"));
-
-
-
-            (Xamarin.Forms.Application.Current.MainPage as Xamarin.Forms.MasterDetailPage).IsPresented = false;
         }
 
 

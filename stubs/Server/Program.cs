@@ -1,6 +1,6 @@
-// Stand-in for the school's web service, which can't be had here: it answers every address and query
-// that the app calls, from the seed file beside it, and keeps new records and uploaded files while it
-// runs. Start it with --urls http://127.0.0.1:PORT.
+// Stand-in for the school's web service, which can't be had here: it answers every address, query and
+// posted form that the app calls, from the seed file beside it, and keeps new records and uploaded files
+// while it runs. Start it with --urls http://127.0.0.1:PORT.
 using System.Globalization;
 using System.Text.Json.Nodes;
 
@@ -20,8 +20,8 @@ public static class SchoolServer
         var uploads = Directory.CreateTempSubdirectory("ralvoria-server-").FullName;
 
         app.MapGet("/MOBILE/mobile_api.aspx", (HttpRequest r) => data.Shop(r.Query["fn"], r.Query));
-        app.MapGet("/MOBILE/user_api.aspx", (HttpRequest r) => data.Users(r.Query["op"], r.Query));
-        app.MapGet("/MOBILE/user_accounts.aspx", (HttpRequest r) => data.Accounts(r.Query["fn"], r.Query));
+        app.MapMethods("/MOBILE/user_api.aspx", new[] { "GET", "POST" }, async (HttpRequest r) => data.Users(r.Query["op"], await Fields(r)));
+        app.MapMethods("/MOBILE/user_accounts.aspx", new[] { "GET", "POST" }, async (HttpRequest r) => data.Accounts(r.Query["fn"], await Fields(r)));
         app.MapGet("/MOBILE/api.aspx", (HttpRequest r) => data.Teachers(r.Query["data"], r.Query));
 
         app.MapPost("/MOBILE/content/ContentWriter.aspx", async (HttpRequest r) =>
@@ -55,6 +55,13 @@ public static class SchoolServer
 
         return app;
     }
+
+    /// <summary>
+    /// The query's fields and, when the app posts a form (passwords and personal data), the form's.
+    /// </summary>
+    static async Task<IQueryCollection> Fields(HttpRequest r) => r.HasFormContentType
+        ? new QueryCollection(r.Query.Concat(await r.ReadFormAsync()).ToDictionary(f => f.Key, f => f.Value))
+        : r.Query;
 
     static IResult Serve(string name, params string[] folders)
     {

@@ -101,7 +101,13 @@ namespace ralvoria.Tests
             Assert.Contains("- Date: 10 January, 2026 | 150,000 UGX\n- Date: 05 July", Do("type txtSearchText "));
             Assert.Contains("Payment & Subscription Info", Do("tap Subscription Information"));
 
-            Assert.Contains("Account Closed", Do("back", "tap Close Subscription", "Close Account"));
+            StopServer();
+            Assert.Contains("Error!", Do("back", "tap Close Subscription", "Close Account"));
+            Assert.Contains("== Subscription Info ==", Do("OK"));
+            Assert.Contains("WELCOME", Restart());
+            StartServer();
+
+            Assert.Contains("Account Closed", Do("menu", "tap Subscription", "tap Close Subscription", "Close Account"));
             Assert.Contains("== Login ==", Do("OK"));
             Assert.Contains("Permission Denied", LogIn());
         }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Microsoft.AspNetCore.Builder;
@@ -21,6 +23,7 @@ namespace ralvoria.Tests
 
         protected readonly string data = Directory.CreateTempSubdirectory("ralvoria-phone-").FullName;
         WebApplication server;
+        readonly List<string> queries = new List<string>();
 
         static PhoneTest() => Environment.SetEnvironmentVariable("RALVORIA_SERVER", $"http://127.0.0.1:{Port}");
 
@@ -37,6 +40,12 @@ namespace ralvoria.Tests
         protected void StartServer()
         {
             server = SchoolServer.Build(new[] { "--urls", ServerRoot });
+            server.Use((context, next) =>
+            {
+                lock (queries)
+                    queries.Add(Uri.UnescapeDataString(context.Request.QueryString.Value));
+                return next();
+            });
             server.Start();
         }
 
@@ -78,6 +87,15 @@ namespace ralvoria.Tests
         {
             using var client = new System.Net.Http.HttpClient();
             return client.GetStringAsync(address).Result;
+        }
+
+        /// <summary>
+        /// Fails when any address the app called so far, as server and proxy logs keep it, holds one of these texts.
+        /// </summary>
+        protected void AssertNoAddressHolds(params string[] secrets)
+        {
+            lock (queries)
+                Assert.DoesNotContain(queries, q => secrets.Any(q.Contains));
         }
 
         protected string OpenFromMenu(string entry) => Do("menu", "tap " + entry);

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using Xamarin.Forms;
 using Xunit;
 
 namespace ralvoria.Tests
@@ -12,6 +14,7 @@ namespace ralvoria.Tests
             Assert.Contains("Permission Denied", LogIn(password: "wrong"));
             Do("OK");
             Assert.Contains("WELCOME  ::  JANE DOE", LogIn());
+            AssertNoAddressHolds("wrong", "jane123");
         }
 
         [Fact]
@@ -64,6 +67,7 @@ namespace ralvoria.Tests
         {
             FillRegistration("sam.kato@example.com", "abc123");
             Assert.Contains("Account Created", Do("tap Accept Terms and Conditions", "tap Register"));
+            AssertNoAddressHolds("abc123", "Samuel", "256701234567", "Kireka");
             Assert.Contains("== Login ==", Do("Ok"));
             Assert.Contains("WELCOME  ::  SAMUEL KATO MUGISHA", LogIn("sam.kato@example.com", "abc123"));
 
@@ -84,7 +88,10 @@ namespace ralvoria.Tests
             Assert.Contains("== Notices ==", Do("back", "tap Notices"));
             Assert.Contains("KEY CONTACTS DIRECTORY", Do("back", "tap Quick Contacts"));
 
-            Assert.Contains("== Login ==", Do("back", "tap Logout", "Yes"));
+            Do("back", "tap Logout", "No");
+            var stack = ((MasterDetailPage)Phone.App.MainPage).Detail.Navigation.NavigationStack;
+            Assert.Equal(new[] { typeof(Views.Login), typeof(Views.UserProfile) }, stack.Select(p => p.GetType()));
+            Assert.Contains("== Login ==", Do("tap Logout", "Yes"));
             Assert.Contains("== Login ==", Restart());
         }
 
@@ -119,6 +126,7 @@ namespace ralvoria.Tests
             Assert.Contains("Wrong Current Password", Do("tap Change Password"));
             Do("OK", "type txt_curpassword jane123");
             Assert.Contains("Password Changed Successfully", Do("tap Change Password"));
+            AssertNoAddressHolds("jane123", "newpass1", "wrong11");
 
             Do("OK", "back", "tap Logout", "Logout");
             Assert.Contains("Permission Denied", LogIn());
