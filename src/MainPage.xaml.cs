@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using System.Threading.Tasks;
 using DLToolkit.Forms.Controls;
@@ -27,7 +28,7 @@ namespace ralvoria
         public MainPage()
         {
             InitializeComponent();
-            double number = double.Parse(AppInfo.VersionString);
+            double.TryParse(AppInfo.VersionString, NumberStyles.Float, CultureInfo.InvariantCulture, out double number);
         }
 
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
@@ -84,7 +85,7 @@ namespace ralvoria
             }
             catch (Exception es)
             {
-
+                DependencyService.Get<ILoadingPageService>().HideLoadingPage();
             }
 
             //Check Persmissions
@@ -147,7 +148,8 @@ namespace ralvoria
         {
             string action = await DisplayActionSheet("Bright Threads Boutique", "Cancel", "", new string[] {"Our Offices"});
 
-            await NavigateToCampus( 3.0109195, 30.9123641,"Bright Threads Boutique - South Africa");
+            if (action == "Our Offices")
+                await NavigateToCampus( 3.0109195, 30.9123641,"Bright Threads Boutique - South Africa");
         }
 
         /// <summary>

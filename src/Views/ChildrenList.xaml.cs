@@ -75,7 +75,7 @@ namespace ralvoria.Views
                     DependencyService.Get<ILoadingPageService>().InitLoadingPage(new LoadingIndicatorPage());
                     DependencyService.Get<ILoadingPageService>().ShowLoadingPage();
 
-                    var uri = MobileConfig.GetWebAddress() + String.Format("user_api.aspx?op=MyChildren&email={0}", Application.Current.Properties["email"]);
+                    var uri = MobileConfig.GetWebAddress() + String.Format("user_api.aspx?op=MyChildren&email={0}", Uri.EscapeDataString(Convert.ToString(Application.Current.Properties["email"])));
 
 
                     var content = await _client.GetStringAsync(uri);

@@ -122,18 +122,18 @@ namespace ralvoria.Views
                         content.Headers.Add("Level", txt_level.SelectedItem.ToString());
                         var s = (SubjectModel)txtSubject.SelectedItem;
                         // SelectedItem is null until a subject is picked, so s.sub_code throws and
-                        // the upload stops silently.
+                        // the caller shows the error.
                         content.Headers.Add("Subject", s.sub_code);
                         content.Headers.Add("Description", txtDetails.Text);
                         // This throws if "username" was never stored in the application
-                        // properties. The catch below then hides the loader and shows nothing.
+                        // properties. The catch below then hides the loader and the caller shows
+                        // the error.
                         content.Headers.Add("Owner", Application.Current.Properties["username"].ToString());
                         using (HttpResponseMessage response = await _client.PostAsync(uri, content))
                         {
-                            // Success is judged by the response's reason phrase, compared without
-                            // regard to case, not by its status code. Any other phrase only hides
-                            // the loader and gives no message.
-                            if (response.ReasonPhrase.ToLower() == "OK".ToLower())
+                            // Success is judged by the response's status code. Any other status
+                            // hides the loader and is thrown to the caller, which shows it.
+                            if (response.IsSuccessStatusCode)
                             {
                                 content.Dispose();
                                 await DisplayAlert("Teachers of Substance", "File Transfer Completed!", "OK");
@@ -142,6 +142,7 @@ namespace ralvoria.Views
                             else
                             {
                                 DependencyService.Get<ILoadingPageService>().HideLoadingPage();
+                                response.EnsureSuccessStatusCode();
                             }
                         }
 
@@ -151,6 +152,7 @@ namespace ralvoria.Views
             catch (Exception)
             {
                 DependencyService.Get<ILoadingPageService>().HideLoadingPage();
+                throw;
             }
         }
 
@@ -173,7 +175,7 @@ namespace ralvoria.Views
                     await SendFileToServer(fileStream, Application.Current.Properties["filename"].ToString());
 
                     // Calculate the file size
-                    double fl_total = fl_size / 1052000;
+                    double fl_total = fl_size / 1048576;
 
                     // notify the user
                     await DisplayAlert("Teachers of Substance", "File Upload Complete! [Size: " + fl_total.ToString("0.0") + " MB]", "OK");

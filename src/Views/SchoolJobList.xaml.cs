@@ -51,7 +51,7 @@ namespace ralvoria.Views {
 			}
 		}
 		void DisplayData() {
-			if (Application.Current.Properties["job_list"] == null) {
+			if (!Application.Current.Properties.ContainsKey("job_list") || Application.Current.Properties["job_list"] == null) {
 				Application.Current.Properties["job_list"] = "[]";
 			}
 

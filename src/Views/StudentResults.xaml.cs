@@ -91,6 +91,9 @@ namespace ralvoria.Views
                 catch (Exception ex)
                 {
                     DependencyService.Get<ILoadingPageService>().HideLoadingPage();
+                    // Until year, term and exam are all chosen there is nothing to ask for yet.
+                    if (txtYear.SelectedItem != null && txtTerm.SelectedItem != null && txtExam.SelectedItem != null)
+                        await DisplayAlert("Warning", "No Data Available", "OK");
                 }
             }
             else

@@ -51,9 +51,10 @@ namespace ralvoria.Tests
             Assert.Contains("picker txtSubject (Select Subject): -  items: Mathematics | Physics | History", Do("OK", "pick txt_level O Level"));
             var notes = Path.Combine(data, "Colonial_Rule.txt");
             File.WriteAllText(notes, "Notes on colonial rule");
-            Do("pick txtSubject History", "type txtDetails Colonial Rule Revision Notes", "tap Browse | Upload File");
+            Do("type txtDetails Colonial Rule Revision Notes", "tap Browse | Upload File");
             Assert.Contains("File Selected :: Colonial_Rule.txt", Do(notes));
-            Assert.Contains("File Transfer Completed!", Do("OK", "tap Upload File"));
+            Assert.Contains("Upload Error!", Do("OK", "tap Upload File"));
+            Assert.Contains("File Transfer Completed!", Do("OK", "pick txtSubject History", "tap Upload File"));
             Assert.Contains("File Upload Complete!", Do("OK"));
 
             Assert.Contains("- Colonial Rule Revision Notes | Uploaded By: Jane Doe", Do("OK", "back"));

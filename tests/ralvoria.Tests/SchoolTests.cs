@@ -172,7 +172,8 @@ namespace ralvoria.Tests
             Assert.Contains("label: Stream: 1, Class: 3", results);
             Assert.Contains("label: Stream: 41, Class: 118", results);
 
-            Assert.DoesNotContain("- Mathematics", Do("pick txtExam End of Term"));
+            Assert.Contains("No Data Available", Do("pick txtExam End of Term"));
+            Assert.DoesNotContain("- Mathematics", Do("OK"));
         }
 
         [Fact]

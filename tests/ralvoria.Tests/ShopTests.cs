@@ -8,6 +8,7 @@ namespace ralvoria.Tests
         [Fact]
         public void ShopHomeShowsTheGridsAndItsTapsOpenTheirPages()
         {
+            Xamarin.Essentials.PhoneDevice.AppVersion = "1.0.3";
             var home = OpenFromMenu("Shop");
             Assert.Contains("label: TRENDING PRODUCTS\n- Ankara Maxi Dress | USD 45 | Kitenge Wrap Dress | USD 38\n- Kente Long Sleeve | USD 30\n", home);
             Assert.Contains("label: FEATURED PRODUCTS\n- Kitenge Wrap Dress | USD 38 | Dashiki Shirt | USD 25\n- Print Tote Bag | USD 15\n", home);
@@ -21,7 +22,9 @@ namespace ralvoria.Tests
             Assert.Contains("This is the official Mobile App of Bright Threads Boutique", Do("back", "tap About"));
             Assert.Contains("Coming in Verion 2.0", Do("back", "tap Special Offers"));
             Assert.Contains("[sheet] Bright Threads Boutique", Do("OK", "tap Our Offices"));
-            Do("Our Offices");
+            Do("Cancel");
+            Assert.DoesNotContain(Phone.Opened, line => line.StartsWith("maps:"));
+            Do("tap Our Offices", "Our Offices");
             Assert.Contains("maps: 3.0109195,30.9123641 (Bright Threads Boutique - South Africa)", Phone.Opened);
             Assert.DoesNotContain("Location Denied", Phone.Screen());
             Assert.Contains("== Login ==", Do("tap Login"));
