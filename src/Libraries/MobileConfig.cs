@@ -14,20 +14,20 @@ namespace ralvoria.Libraries
         static readonly string ServerRoot = System.Environment.GetEnvironmentVariable("RALVORIA_SERVER")?.TrimEnd('/') ?? "https://203.0.113.10";
 
         /// <summary>
-        /// ApplInk and GeneralLink start with the same value. Every address ends with a slash.
+        /// AppLink and GeneralLink start with the same value. Every address ends with a slash.
         /// </summary>
-        public static string ApplInk = ServerRoot + "/MOBILE/";
-        public static string PhotolInk = ServerRoot + "/SCHOOL/Admissions/studentimages/";
+        public static string AppLink = ServerRoot + "/MOBILE/";
+        public static string PhotoLink = ServerRoot + "/SCHOOL/Admissions/studentimages/";
         public static string GeneralLink = ServerRoot + "/MOBILE/";
         public static string AppName = "Example Academy";
 
         public static string GetWebAddress()
         {
-            return ApplInk;
+            return AppLink;
         }
         public static string GetPhotoAddress()
         {
-            return PhotolInk;
+            return PhotoLink;
         }
     }
 }
