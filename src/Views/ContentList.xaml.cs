@@ -118,13 +118,13 @@ namespace ralvoria.Views
                 processed_list = content_listing;
             }
 
-            contentListling.FlowItemsSource = processed_list;
+            contentListing.FlowItemsSource = processed_list;
             // FlowColumnCount is forced to 1 here, which overrides the value of 2 set in the XAML,
             // so each file gets a full-width row.
-            contentListling.FlowUseAbsoluteLayoutInternally = true;
-            contentListling.FlowColumnCount = 1;
-            contentListling.FlowRowBackgroundColor = Color.Transparent;
-            contentListling.FlowColumnExpand = DLToolkit.Forms.Controls.FlowColumnExpand.Proportional;
+            contentListing.FlowUseAbsoluteLayoutInternally = true;
+            contentListing.FlowColumnCount = 1;
+            contentListing.FlowRowBackgroundColor = Color.Transparent;
+            contentListing.FlowColumnExpand = DLToolkit.Forms.Controls.FlowColumnExpand.Proportional;
 
         }
 
@@ -192,11 +192,11 @@ namespace ralvoria.Views
                 processed_list = content_listing.Where(lst =>  lst.description.ToUpper().Contains(txtSearchText.Text.ToUpper())).ToList();
             }
 
-            contentListling.FlowItemsSource = processed_list;
-            contentListling.FlowUseAbsoluteLayoutInternally = true;
-            contentListling.FlowColumnCount = 1;
-            contentListling.FlowRowBackgroundColor = Color.Transparent;
-            contentListling.FlowColumnExpand = DLToolkit.Forms.Controls.FlowColumnExpand.Proportional;
+            contentListing.FlowItemsSource = processed_list;
+            contentListing.FlowUseAbsoluteLayoutInternally = true;
+            contentListing.FlowColumnCount = 1;
+            contentListing.FlowRowBackgroundColor = Color.Transparent;
+            contentListing.FlowColumnExpand = DLToolkit.Forms.Controls.FlowColumnExpand.Proportional;
         }
 
         public async Task<bool> OpenBrowser(Uri uri)

@@ -31,7 +31,7 @@ namespace ralvoria.Views
         {
             try
             {
-                await Verificication();
+                await Verification();
             }
             catch (Exception ex)
             {
@@ -39,7 +39,7 @@ namespace ralvoria.Views
             }
         }
 
-        protected async Task Verificication()
+        protected async Task Verification()
         {
             var webaddress = "-";
             try

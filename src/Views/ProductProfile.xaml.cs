@@ -27,7 +27,7 @@ namespace ralvoria.Views
                 prod_name = product_name;
                 prod_price = price;
                 txt_description.Text = description;
-                txt_prroduct_name.Text = product_name.ToUpper();
+                txt_product_name.Text = product_name.ToUpper();
                 txt_price.Text = "USD: " + price;
                 txt_stock.Text = stock;
                 photos = photo;

@@ -55,12 +55,12 @@ namespace ralvoria.Views {
 				Application.Current.Properties["job_list"] = "[]";
 			}
 
-			var lst = new List<JobModel>(JsonConvert.DeserializeObject<List<JobModel>>(Application.Current.Properties["job_list"].ToString()));
-			contentListling.FlowItemsSource = lst;
-			contentListling.FlowUseAbsoluteLayoutInternally = true;
-			contentListling.FlowColumnCount = 1;
-			contentListling.FlowRowBackgroundColor = Color.Transparent;
-			contentListling.FlowColumnExpand = DLToolkit.Forms.Controls.FlowColumnExpand.Proportional;
+			var jobs = new List<JobModel>(JsonConvert.DeserializeObject<List<JobModel>>(Application.Current.Properties["job_list"].ToString()));
+			jobListing.FlowItemsSource = jobs;
+			jobListing.FlowUseAbsoluteLayoutInternally = true;
+			jobListing.FlowColumnCount = 1;
+			jobListing.FlowRowBackgroundColor = Color.Transparent;
+			jobListing.FlowColumnExpand = DLToolkit.Forms.Controls.FlowColumnExpand.Proportional;
 		}
 
 		async void featuredList_FlowItemTapped(object sender, ItemTappedEventArgs e) {
