@@ -83,7 +83,7 @@ namespace ralvoria
                 DependencyService.Get<ILoadingPageService>().HideLoadingPage();
 
             }
-            catch (Exception es)
+            catch (Exception ex)
             {
                 DependencyService.Get<ILoadingPageService>().HideLoadingPage();
             }

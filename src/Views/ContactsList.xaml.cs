@@ -86,8 +86,8 @@ namespace ralvoria.Views
                 Application.Current.Properties["contacts_list"] = "[]";
             }
 
-            var data1 = new List<ContactModel>(JsonConvert.DeserializeObject<List<ContactModel>>(Application.Current.Properties["contacts_list"].ToString()));
-            membersList.FlowItemsSource = data1;
+            var contacts = new List<ContactModel>(JsonConvert.DeserializeObject<List<ContactModel>>(Application.Current.Properties["contacts_list"].ToString()));
+            membersList.FlowItemsSource = contacts;
             membersList.FlowUseAbsoluteLayoutInternally = true;
             membersList.FlowColumnCount = 1;
             membersList.FlowRowBackgroundColor = Color.Transparent;
@@ -102,8 +102,8 @@ namespace ralvoria.Views
         void TxtSearchText_TextChanged(System.Object sender, Xamarin.Forms.TextChangedEventArgs e)
         {
             // Filters the cached JSON, case-insensitive; an empty search text restores the whole list.
-            var data1 = JsonConvert.DeserializeObject<List<ContactModel>>(Application.Current.Properties["contacts_list"].ToString());
-            membersList.FlowItemsSource = data1.Where(
+            var contacts = JsonConvert.DeserializeObject<List<ContactModel>>(Application.Current.Properties["contacts_list"].ToString());
+            membersList.FlowItemsSource = contacts.Where(
                         x => x.contact_title.ToUpper().Contains(txtSearchText.Text.ToUpper())
                         || x.contact_name.ToUpper().Contains(txtSearchText.Text.ToUpper())
                         ).ToList();

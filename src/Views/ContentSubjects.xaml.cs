@@ -114,9 +114,9 @@ namespace ralvoria.Views
         private async void featuredList_FlowItemTapped(object sender, ItemTappedEventArgs e)
         {
             // Tapped items come from finalData, so the cast expects a SubjectModel.
-            var showDetails = e.Item as SubjectModel;            
+            var subject = e.Item as SubjectModel;            
 
-            await Navigation.PushAsync(new ContentList(showDetails.sub_code, showDetails.sub_name));
+            await Navigation.PushAsync(new ContentList(subject.sub_code, subject.sub_name));
         }
         
         private void ProductsTapped(object sender, EventArgs e)

@@ -53,11 +53,11 @@ namespace ralvoria.Views
                 {
                     DependencyService.Get<ILoadingPageService>().HideLoadingPage();
                     List<UserModel> posts = new List<UserModel>(JsonConvert.DeserializeObject<List<UserModel>>(content));
-                    foreach (UserModel student in posts)
+                    foreach (UserModel user in posts)
                     {
-                        UserSettings(student.user_full_names, student.user_phone, student.user_email, student.user_job, student.user_address);
+                        UserSettings(user.user_full_names, user.user_phone, user.user_email, user.user_job, user.user_address);
                         DependencyService.Get<ILoadingPageService>().HideLoadingPage();
-                        await Navigation.PushAsync(new UserProfile(student.user_full_names, student.user_phone, student.user_email, "Parent"));
+                        await Navigation.PushAsync(new UserProfile(user.user_full_names, user.user_phone, user.user_email, "Parent"));
                     }
                 }
                 else
@@ -66,10 +66,10 @@ namespace ralvoria.Views
                     await DisplayAlert(MobileConfig.AppName, "Permission Denied. Check and Try Again ", "OK");
                 }
             }
-            catch (Exception a)
+            catch (Exception ex)
             {
                 DependencyService.Get<ILoadingPageService>().HideLoadingPage();
-                await DisplayAlert("General Error!  ", (a.InnerException ?? a).Message + "[" + webaddress + "]", "Ok");
+                await DisplayAlert("General Error!  ", (ex.InnerException ?? ex).Message + "[" + webaddress + "]", "Ok");
             }
 
         }
@@ -106,9 +106,9 @@ namespace ralvoria.Views
                             Application.Current.Properties["email"].ToString(), "Parent"));
                 }
             }
-            catch (Exception a)
+            catch (Exception ex)
             {
-                await DisplayAlert("Ixvilix Schools App", "Error: " + a.Message, "OK");
+                await DisplayAlert("Ixvilix Schools App", "Error: " + ex.Message, "OK");
             }
 
             try

@@ -56,13 +56,13 @@ namespace ralvoria.Views
 
                     await DisplayAlert(MobileConfig.AppName, res, "OK");
                 }
-                catch (Exception exx)
+                catch (Exception ex)
                 {
                     //ends loadinng
                     DependencyService.Get<ILoadingPageService>().HideLoadingPage();
 
                     //error
-                    await DisplayAlert("General Error!  ", (exx.InnerException ?? exx).Message ?? "", "Ok");
+                    await DisplayAlert("General Error!  ", (ex.InnerException ?? ex).Message ?? "", "Ok");
                 }
             }
             else

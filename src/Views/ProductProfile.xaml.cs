@@ -33,7 +33,7 @@ namespace ralvoria.Views
                 photos = photo;
                 BindingContext = _vm = new MainViewModel(photos);
             }
-            catch (Exception ey) { }
+            catch (Exception ex) { }
         }
 
         private async void BuyNow(object sender, EventArgs e)
@@ -61,7 +61,7 @@ namespace ralvoria.Views
                 }
 
             }
-            catch (Exception ewe)
+            catch (Exception ex)
             {
                 await Navigation.PushAsync(new Login("Purchase"));
             }

@@ -123,9 +123,9 @@ namespace ralvoria.Views
         {
             // The tapped item is expected to be an OnlineContentModel; its resource_link is opened
             // in the viewer page.
-            var passdata = e.Item as OnlineContentModel;
+            var site = e.Item as OnlineContentModel;
 
-            var linkurl = passdata.resource_link;
+            var linkurl = site.resource_link;
 
             await Navigation.PushAsync(new WebsiteViewer(linkurl));
         }

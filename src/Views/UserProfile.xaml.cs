@@ -126,10 +126,10 @@ namespace ralvoria.Views
 
         private async void Button_Clicked(object sender, EventArgs e)
         {
-            bool x = await DisplayAlert("Warning", "You will loose all saved info on the phone. Proceed with Logout?", "Yes", "No");
+            bool logout = await DisplayAlert("Warning", "You will loose all saved info on the phone. Proceed with Logout?", "Yes", "No");
 
 
-            if (x == true)
+            if (logout == true)
             {
 
                 Xamarin.Forms.Application.Current.Properties.Clear();
