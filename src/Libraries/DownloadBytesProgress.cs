@@ -21,7 +21,7 @@ namespace ralvoria.Libraries
         /// A fraction, not a percentage: 512 of 2048 gives 0.25. Float division never throws, so 0
         /// of 0 gives NaN.
         /// </summary>
-        public float PercentComplete { get { return (float)BytesReceived / (float)TotalBytes; } }
+        public float PercentComplete { get { return (float)BytesReceived / TotalBytes; } }
 
         public string Filename { get; private set; }
 

@@ -79,10 +79,9 @@ namespace ralvoria.Views
 
 
                     var content = await _client.GetStringAsync(uri);
-                    var result = content;
                     // The raw JSON is cached in Application.Current.Properties so DisplayData can
                     // rebuild the list without a connection.
-                    Application.Current.Properties["student_list"] = result; 
+                    Application.Current.Properties["student_list"] = content;
                     DependencyService.Get<ILoadingPageService>().HideLoadingPage();
 
                     // A successful fetch binds the list here; OnAppearing then binds it again from

@@ -41,7 +41,7 @@ namespace ralvoria.Views
                 Application.Current.Properties["username"] = "Guest";
                 await Application.Current.SavePropertiesAsync();
 
-                await (((App.Current.MainPage as MasterDetailPage).Detail as NavigationPage)).Navigation.PushAsync(new Login("New"));
+                await (App.Current.MainPage as MasterDetailPage).Detail.Navigation.PushAsync(new Login("New"));
                 (App.Current.MainPage as MasterDetailPage).IsPresented = false; //close the Master Detail menu
             }
         }

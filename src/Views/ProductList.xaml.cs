@@ -68,9 +68,7 @@ namespace ralvoria.Views
                         _url = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?fn=CategoryProducts&catID=" + catCode);
                     }
                     
-                    var stringTask = _client.GetStringAsync(_url);
-                        
-                    Application.Current.Properties["allproducts"] = await stringTask;
+                    Application.Current.Properties["allproducts"] = await _client.GetStringAsync(_url);
 
                     DependencyService.Get<ILoadingPageService>().HideLoadingPage();
 

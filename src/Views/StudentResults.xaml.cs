@@ -71,8 +71,7 @@ namespace ralvoria.Views
                     var url = Libraries.MobileConfig.GetWebAddress() + String.Format("user_api.aspx?op=StudentSummaryResults&trm={0}&yr={1}&admno={2}&exID={3}", txtTerm.SelectedItem.ToString(), txtYear.SelectedItem.ToString(), Admno, txtExam.SelectedItem.ToString());
 
                     var json = await _client.GetStringAsync(url);
-                    var data = JsonConvert.DeserializeObject<List<ResultsSummaryModel>>(json);
-                    var sdata = (new List<ResultsSummaryModel>(data));
+                    var sdata = JsonConvert.DeserializeObject<List<ResultsSummaryModel>>(json);
                     txtTotalmarks.Text = sdata[0].TotalMark.ToString();
                     txtTotalPoints.Text = sdata[0].TotalPoints.ToString();
                     txtDivision.Text = sdata[0].Division.ToString();
@@ -107,8 +106,7 @@ namespace ralvoria.Views
             {
                 App.Current.Properties["student_results"] = "[]";
             }
-            var data = JsonConvert.DeserializeObject<List<ResultsModel>>(App.Current.Properties["student_results"].ToString());
-             var list = (new List<ResultsModel>(data));
+            var list = JsonConvert.DeserializeObject<List<ResultsModel>>(App.Current.Properties["student_results"].ToString());
             list = list.Where(x => x.adm_no == Admno).ToList();
 
             resultsList.ItemsSource = list;

@@ -167,7 +167,7 @@ namespace ralvoria.Views
                 Application.Current.Properties["username"] = "Guest";
                 await Application.Current.SavePropertiesAsync();
 
-                await ((Application.Current.MainPage as MasterDetailPage).Detail as NavigationPage).Navigation.PushAsync(new Login("New"));
+                await (Application.Current.MainPage as MasterDetailPage).Detail.Navigation.PushAsync(new Login("New"));
 
                 (Application.Current.MainPage as MasterDetailPage).IsPresented = false;
             }

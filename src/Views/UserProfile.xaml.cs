@@ -140,7 +140,7 @@ namespace ralvoria.Views
                 await Xamarin.Forms.Application.Current.SavePropertiesAsync();
 
 
-                await (((Xamarin.Forms.Application.Current.MainPage as Xamarin.Forms.MasterDetailPage).Detail as Xamarin.Forms.NavigationPage).Navigation).PushAsync(new Login("New"));
+                await (Xamarin.Forms.Application.Current.MainPage as Xamarin.Forms.MasterDetailPage).Detail.Navigation.PushAsync(new Login("New"));
 
 
 
